@@ -1,5 +1,4 @@
-// Replacement for the Sentry.Serilog package, which is not served here: a Serilog sink over the
-// Sentry SDK.
+// Replacement for the Sentry.Serilog package: a Serilog sink over the Sentry SDK.
 namespace Sentry.Serilog
 {
     using global::Serilog.Events;
