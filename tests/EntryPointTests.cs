@@ -50,11 +50,13 @@ namespace Plugin.Tests
                 Log.Information("Order opened");
                 Log.Warning("Slow answer");
                 Log.Fatal("Out of memory");
+                Log.Fatal(new InvalidOperationException("disk full"), "Crashed");
             }
 
             var log = posLog.ToString();
             Assert.Contains("ERROR Payment failed System.InvalidOperationException: card rejected", log);
-            Assert.Contains("ERROR Order lost\nINFO Order opened\nWARN Slow answer\nWARN Out of memory\n", log);
+            Assert.Contains("ERROR Order lost\nINFO Order opened\nWARN Slow answer\nERROR Out of memory\n", log);
+            Assert.Contains("ERROR Crashed System.InvalidOperationException: disk full", log);
         }
 
         [Fact]
