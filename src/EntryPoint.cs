@@ -58,21 +58,21 @@ namespace Plugin{
               // Sentry must be initialized prior to other sinks to get eventId
               .WriteTo
               .Sentry(
-                    item =>
+                    options =>
                     {
-                        item.Dsn = Consts.SentryDsn;
+                        options.Dsn = Consts.SentryDsn;
                         // Together with the tags below, this attaches terminal and restaurant
                         // details to every Sentry event.
-                        item.SendDefaultPii = true;
-                        item.StackTraceMode = Sentry.StackTraceMode.Enhanced;
-                        item.MaxBreadcrumbs = 200;
-                        item.Environment = Consts.ReleaseType;
-                        item.Release = Consts.ReleaseVersion;
-                        item.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Information;
+                        options.SendDefaultPii = true;
+                        options.StackTraceMode = Sentry.StackTraceMode.Enhanced;
+                        options.MaxBreadcrumbs = 200;
+                        options.Environment = Consts.ReleaseType;
+                        options.Release = Consts.ReleaseVersion;
+                        options.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Information;
                         // Information and above become breadcrumbs only; Warning and above are
                         // sent to Sentry as events.
-                        item.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
-                        AddIikoTags(item);
+                        options.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
+                        AddIikoTags(options);
                     }
              ).WriteTo.IikoSink().CreateLogger();
         }
@@ -80,23 +80,23 @@ namespace Plugin{
         /// <summary>
         /// Each tag may hold null when the host terminal, group or restaurant is not returned.
         /// </summary>
-        private static void AddIikoTags(Sentry.Serilog.SentrySerilogOptions item)
+        private static void AddIikoTags(Sentry.Serilog.SentrySerilogOptions options)
         {
             var terminal = PluginContext.Operations.GetHostTerminal();
-            item.DefaultTags.Add("TerminalId", terminal?.Id.ToString());
-            item.DefaultTags.Add("TerminalName", terminal?.Name);
+            options.DefaultTags.Add("TerminalId", terminal?.Id.ToString());
+            options.DefaultTags.Add("TerminalName", terminal?.Name);
 
             var terminalsGroup = PluginContext.Operations.GetHostTerminalsGroup();
-            item.DefaultTags.Add("TerminalsGroupId", terminalsGroup?.Id.ToString());
-            item.DefaultTags.Add("TerminalsGroupName", terminalsGroup?.Name);
+            options.DefaultTags.Add("TerminalsGroupId", terminalsGroup?.Id.ToString());
+            options.DefaultTags.Add("TerminalsGroupName", terminalsGroup?.Name);
 
             var restaurant = PluginContext.Operations.GetHostRestaurant();
-            item.DefaultTags.Add("RestaurantName", restaurant?.Name);
-            item.DefaultTags.Add("DepartmentCode", restaurant?.DepartmentCode);
-            item.DefaultTags.Add("CompanyName", restaurant?.CompanyName);
+            options.DefaultTags.Add("RestaurantName", restaurant?.Name);
+            options.DefaultTags.Add("DepartmentCode", restaurant?.DepartmentCode);
+            options.DefaultTags.Add("CompanyName", restaurant?.CompanyName);
 
             //DepartmentId потрібен для фільтрації даних по різних клієнтах
-            item.DefaultTags.Add("DepartmentId", restaurant?.DepartmentId.ToString());
+            options.DefaultTags.Add("DepartmentId", restaurant?.DepartmentId.ToString());
         }
 
         public void Dispose()
